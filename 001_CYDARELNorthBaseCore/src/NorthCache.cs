@@ -2,6 +2,7 @@ using CYDAREL.North.BaseCore.Core;
 using CYDAREL.North.BaseCore.Entity;
 using CYDAREL.North.BaseCore.Model;
 using CYDAREL.North.BaseCore.Utils;
+using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
