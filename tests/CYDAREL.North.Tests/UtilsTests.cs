@@ -50,8 +50,8 @@ namespace CYDAREL.North.Tests
         {
             string Write(string appName, bool isDebug)
             {
+                appName += Guid.NewGuid().ToString("N");
                 Serilogger log = new Serilogger(appName, isDebug);
-                File.Delete(log.LogPath);
                 log.Logger.Information("info line");
                 log.Logger.Warning("warning line");
                 ((IDisposable)log.Logger).Dispose();
