@@ -160,7 +160,8 @@ namespace CYDAREL.North.Tests
             {
                 CExProc proc = new CExProc();
                 Assert.True(proc.init(new GWExProcTableRow { Proc_parm = $"{PlainEquip},1" }));
-                Assert.True(proc.init(new GWExProcTableRow { Proc_parm = $"{PlainEquip},1" }));
+                // Set up once per instance: a later call reads no Proc_parm.
+                Assert.True(proc.init(new GWExProcTableRow { Proc_parm = "x,1" }));
                 DataCenter.EquipItemDict[PlainEquip].YCItemDict[1].YCValue = 7.25;
                 StationItem.ReportSetParmResult(new SetItem { EquipNo = PlainEquip, m_SetNo = 9, WaitSetParmIsFinish = false });
                 var events = MessageService.GetEventList();
