@@ -47,8 +47,9 @@ namespace CYDAREL.North.BaseCore
             }, default, TaskCreationOptions.LongRunning, TaskScheduler.Default);
         }
         /// <summary>
-        /// Entries are only added or replaced here, never removed. A row that leaves the database
-        /// keeps its last cached value until the process restarts.
+        /// A terminal that is deleted or leaves the database leaves the cache. Other entries are
+        /// only added or replaced here, so such a row keeps its last cached value until the
+        /// process restarts.
         /// </summary>
         public void InitCache()
         {
@@ -63,6 +64,10 @@ namespace CYDAREL.North.BaseCore
                     // only the last one read.
                     this.NorthTerminalCache.AddOrUpdate(e.EquipNo, e, (key, northterminal) => e);
                 });
+                foreach (var equipNo in this.NorthTerminalCache.Keys.Except(northTerminals.Select(m => m.EquipNo)))
+                {
+                    this.NorthTerminalCache.TryRemove(equipNo, out _);
+                }
                 Task.Delay(TimeSpan.FromMilliseconds(10)).Wait();
 
                 var equips = this.GetEquipRows();
@@ -128,7 +133,7 @@ namespace CYDAREL.North.BaseCore
                 // context must not be used by two threads at once.
                 lock (GWDataCenter.Database.GWDbProvider.lockstate)
                 {
-                    result = this.northDbContext.NorthAppInfo.Where(m => m.IsDeleted == false).ToList();
+                    result = this.northDbContext.NorthAppInfo.AsNoTracking().Where(m => m.IsDeleted == false).ToList();
                     // The return value is taken before the finally runs, so clearing result there
                     // does not affect a successful call. After an exception this returns null.
                     return result;
@@ -189,11 +194,11 @@ namespace CYDAREL.North.BaseCore
                 // it.
                 lock (GWDataCenter.Database.GWDbProvider.lockstate)
                 {
-                    iotEquips = this.northDbContext.IotEquip.ToList();
-                    iotYcps = this.northDbContext.IotYcp.ToList();
-                    iotYxps = this.northDbContext.IotYxp.ToList();
-                    iotSetParms = this.northDbContext.IotSetParm.ToList();
-                    productPropertys = this.northDbContext.ProductProperty.ToList();
+                    iotEquips = this.northDbContext.IotEquip.AsNoTracking().ToList();
+                    iotYcps = this.northDbContext.IotYcp.AsNoTracking().ToList();
+                    iotYxps = this.northDbContext.IotYxp.AsNoTracking().ToList();
+                    iotSetParms = this.northDbContext.IotSetParm.AsNoTracking().ToList();
+                    productPropertys = this.northDbContext.ProductProperty.AsNoTracking().ToList();
                 }
                 // Without any IotEquip rows there are no products, so an empty list is returned.
                 if (iotEquips == null || iotEquips.Count == 0) return result;
@@ -209,11 +214,10 @@ namespace CYDAREL.North.BaseCore
                         // the first matching row is used.
                         item.ProductInfo = new Dictionary<string, string>();
                         var tmps = JsonConvert.DeserializeObject<List<ProductPropertyItem>>(productProperty.PropertyJosn);
-                        tmps.ForEach(m =>
+                        tmps?.ForEach(m =>
                         {
-                            // Dictionary.Add throws on a repeated key. That jumps to the catch,
-                            // which returns the products built so far.
-                            item.ProductInfo.Add(m.Key, m.Value);
+                            // A repeated key keeps its first value.
+                            item.ProductInfo.TryAdd(m.Key, m.Value);
                         });
                     }
                     item.PropertyInfos = new List<NorthProductPropertyInfo>();
@@ -285,7 +289,7 @@ namespace CYDAREL.North.BaseCore
             {
                 lock (GWDataCenter.Database.GWDbProvider.lockstate)
                 {
-                    return this.northDbContext.Equip.ToList();
+                    return this.northDbContext.Equip.AsNoTracking().ToList();
                 }
             }
             catch (Exception ex)
@@ -306,7 +310,7 @@ namespace CYDAREL.North.BaseCore
                 lock (GWDataCenter.Database.GWDbProvider.lockstate)
                 {
 
-                    return this.northDbContext.IotSetParm.ToList();
+                    return this.northDbContext.IotSetParm.AsNoTracking().ToList();
                 }
             }
             catch (Exception ex)
@@ -329,7 +333,7 @@ namespace CYDAREL.North.BaseCore
                 {
                     // Only rules of the Platform type are cached. Deleted rules are not filtered
                     // out here.
-                    result = this.northDbContext.NorthReportRule.Where(m => m.Type == (int)ReportRuleTypes.Platform).ToList();
+                    result = this.northDbContext.NorthReportRule.AsNoTracking().Where(m => m.Type == (int)ReportRuleTypes.Platform).ToList();
                     return result;
                 }
             }
@@ -400,7 +404,7 @@ namespace CYDAREL.North.BaseCore
                 lock (GWDataCenter.Database.GWDbProvider.lockstate)
                 {
 
-                    return this.northDbContext.SetParm.ToList();
+                    return this.northDbContext.SetParm.AsNoTracking().ToList();
                 }
             }
             catch (Exception ex)

@@ -62,16 +62,24 @@ namespace CYDAREL.North.BaseCore
                             continue;
                         }
                         // Needs a public parameterless constructor; subscribers are not built by
-                        // the container and get no injected services.
-                        ISubscriber executeHost = (ISubscriber)Activator.CreateInstance(type);
-                        executeHost.Invoke(_busFactory);
+                        // the container and get no injected services. One that fails is logged and
+                        // the others still attach.
+                        try
+                        {
+                            ISubscriber executeHost = (ISubscriber)Activator.CreateInstance(type);
+                            executeHost.Invoke(_busFactory);
+                        }
+                        catch (Exception ex)
+                        {
+                            NorthIoC.GetService<GWNorthLog>().Log.Logger.Error($"{type.FullName}订阅出现异常：{ex}");
+                        }
                     }
                 }
             }
             catch (Exception ex)
             {
-                // One failing type stops all remaining subscribers from attaching, and the error
-                // is only written to the console.
+                // An assembly whose types fail to load stops the subscribers after it from
+                // attaching, and the error is only written to the console.
                 Console.WriteLine(ex.ToString());
             }
         }

@@ -119,8 +119,10 @@ namespace CYDAREL.North.BaseCore
                             // Each range is a half-open index span [Item1, Item2) over the
                             // equipment values, so Skip/Take copies exactly that slice; every
                             // terminal in the slice gets a state message and, if it has mapped
-                            // values, a data message.
-                            Parallel.ForEach(partitioner, async range =>
+                            // values, a data message. Each report is waited for, on the default
+                            // scheduler so that the waiting workers of this one hold up no publish,
+                            // and the offline pass and the next cycle start once all are sent.
+                            Parallel.ForEach(partitioner, range =>
                             {
                                 try
                                 {
@@ -128,7 +130,7 @@ namespace CYDAREL.North.BaseCore
                                     for (int i = 0; i < keyValue.Count; ++i)
                                     {
                                         EquipItem equipItem = keyValue[i];
-                                        await EquipValueChangedHandle(equipItem, HandleType.DataAndStatusChanged);
+                                        Task.Run(() => EquipValueChangedHandle(equipItem, HandleType.DataAndStatusChanged)).Wait();
                                     }
                                 }
                                 catch (Exception ex)
@@ -587,7 +589,11 @@ namespace CYDAREL.North.BaseCore
                         return;
                     }
                     YCItem current = equipItem.GetYCItem(eventitem.Ycyxno);
-                    // current is not null-checked here, unlike in the periodic pass.
+                    if (current == null)
+                    {
+                        BaseLog.Logger.Warning($"设备号：{equip.equip_no}，遥测号：{eventitem.Ycyxno}获取yc值失败");
+                        return;
+                    }
                     propertyValue = Convert.ToString(current.YCValue);
                     propertyUnit = current.strUnit;
                     propertyIsAlarm = current.AlarmState;

@@ -77,6 +77,14 @@ namespace CYDAREL.North.Tests
     }
 
     /// <summary>
+    /// A plug-in's subscriber that fails; the ones after it still attach.
+    /// </summary>
+    public class FailingSubscriber : ISubscriber
+    {
+        public void Invoke(INorthEventBusFactory busFactory) => throw new InvalidOperationException("subscriber fails");
+    }
+
+    /// <summary>
     /// The north plug-in's part: keeps every message part 001 publishes.
     /// </summary>
     public class RecordingSubscriber : ISubscriber

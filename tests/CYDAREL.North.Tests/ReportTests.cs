@@ -50,6 +50,31 @@ namespace CYDAREL.North.Tests
             Assert.Equal("reset", cache.IoTSetParamCache["1_1"].set_code);
             Assert.Equal("m", cache.SetParamCache[$"{Subsystem}_5"].main_instruction);
             Assert.Equal(new[] { "app" }, cache.GetNorthAppInfoRows().Select(a => a.AppName));
+
+            // Later passes see changed rows, drop deleted terminals, and a product with a repeated
+            // property key spoils no later product.
+            using (NorthDbContext db = ContextFactory.CreateContext<NorthDbContext>())
+            {
+                db.Equip.Add(new Equip { equip_no = 501, raw_equip_no = 1 });
+                db.NorthTerminal.Add(new NorthTerminal { Name = "T501", EquipNo = 501 });
+                db.IotEquip.AddRange(new IotEquip { equip_no = 4, equip_nm = "重复" }, new IotEquip { equip_no = 5, equip_nm = "后续" });
+                db.ProductProperty.Add(new ProductProperty { ProductId = 4, PropertyJosn = "[{\"Key\":\"k\",\"Value\":\"1\"},{\"Key\":\"k\",\"Value\":\"2\"}]" });
+                db.IotYcp.Add(new IotYcp { equip_no = 5, yc_no = 1, yc_code = "later", yc_nm = "后续" });
+                db.SaveChanges();
+            }
+            cache.InitCache();
+            Assert.Equal(1, cache.EquipCache[501].raw_equip_no);
+            Assert.Equal("1", cache.NorthProductInfoCache[4].ProductInfo["k"]);
+            Assert.Equal("later", cache.NorthProductInfoCache[5].PropertyInfos.Single().PropertyCode);
+            using (NorthDbContext db = ContextFactory.CreateContext<NorthDbContext>())
+            {
+                db.Equip.Find(501).raw_equip_no = 5;
+                db.NorthTerminal.Single(t => t.EquipNo == 501).IsDeleted = true;
+                db.SaveChanges();
+            }
+            cache.InitCache();
+            Assert.Equal(5, cache.EquipCache[501].raw_equip_no);
+            Assert.False(cache.NorthTerminalCache.ContainsKey(501));
         }
 
         [Fact]
@@ -75,9 +100,35 @@ namespace CYDAREL.North.Tests
             Assert.Equal(("开", ""), (msg.Data[1].propertyValue, msg.Data[1].propertyUnit));
             Assert.Equal(("无烟", true), (msg.Data[2].propertyValue, msg.Data[2].propertyIsAlarm));
 
+            // A cycle waits for its reports before the next one starts.
+            YCItem point = DataCenter.EquipItemDict[Direct].YCItemDict[1];
+            SlowValue slow = new SlowValue();
+            point.YCValue = slow;
+            Thread.Sleep(4000);
+            point.YCValue = 21.5;
+            Assert.Equal(1, slow.MostAtOnce);
+
             // A virtual device is reported; a subsystem never is.
             Assert.True(Wait.Until(() => RecordingSubscriber.States.Any(s => s.EquipNo == Virtual)));
             Assert.DoesNotContain(RecordingSubscriber.States, s => s.EquipNo == Subsystem);
+        }
+
+        /// <summary>
+        /// Reads as 21.5, slowly, and counts how many reads overlap.
+        /// </summary>
+        private class SlowValue
+        {
+            private int reading;
+            public int MostAtOnce;
+
+            public override string ToString()
+            {
+                int now = Interlocked.Increment(ref reading);
+                if (now > MostAtOnce) MostAtOnce = now;
+                Thread.Sleep(1500);
+                Interlocked.Decrement(ref reading);
+                return "21.5";
+            }
         }
 
         [Fact]

@@ -32,9 +32,9 @@ namespace CYDAREL.North.Tests
         {
             INorthEventBusFactory factory = new NorthEventBusFactory();
             int first = 0, second = 0;
-            Action<PingEvent> one = e => Interlocked.Add(ref first, e.Value);
+            Action<PingEvent> one = e => Interlocked.Add(ref first, e.Value), two = e => Interlocked.Add(ref second, e.Value);
             factory.Subscriber(one);
-            factory.Subscriber<PingEvent>(e => Interlocked.Add(ref second, e.Value));
+            factory.Subscriber(two);
             await factory.Create<PingEvent>().PublishAsync(new PingEvent { Value = 2 });
             Assert.True(Wait.Until(() => first == 2 && second == 2));
 
@@ -43,6 +43,20 @@ namespace CYDAREL.North.Tests
             Assert.True(Wait.Until(() => second == 5));
             Assert.Equal(2, first);
             Assert.Matches("^[0-9a-f]{16}$", factory.CreateId());
+
+            // A publish that resumes on another thread leaves the bus free for the next change.
+            factory.UnSubscriber(two);
+            ManualResetEventSlim release = new ManualResetEventSlim();
+            Action<PingEvent> blocked = e => release.Wait();
+            INorthEventBus<PingEvent> bus = factory.Subscriber(blocked);
+            Task publish = null;
+            Thread publisher = new Thread(() => publish = bus.PublishAsync(new PingEvent()));
+            publisher.Start();
+            publisher.Join();
+            release.Set();
+            await publish;
+            Task unsubscribe = Task.Run(() => bus.UnSubscriber(blocked));
+            Assert.Same(unsubscribe, await Task.WhenAny(unsubscribe, Task.Delay(5000)));
         }
 
         [Fact]
@@ -54,6 +68,7 @@ namespace CYDAREL.North.Tests
                 Serilogger log = new Serilogger(appName, isDebug);
                 log.Logger.Information("info line");
                 log.Logger.Warning("warning line");
+                log.Logger.Fatal("fatal line");
                 ((IDisposable)log.Logger).Dispose();
                 Assert.Equal(Path.Combine(Directory.GetParent(AppContext.BaseDirectory).Parent.FullName, "log", appName + "_Log.txt"), log.LogPath);
                 return File.ReadAllText(log.LogPath);
@@ -62,6 +77,7 @@ namespace CYDAREL.North.Tests
             Assert.Contains("[WRN] warning line", quiet);
             Assert.DoesNotContain("info line", quiet);
             Assert.Contains("[INF] info line", debug);
+            Assert.All(new[] { quiet, debug }, text => Assert.Contains("[FTL] fatal line", text));
 
             GWNorthLog northLog = new GWNorthLog();
             Serilogger before = northLog.Log;
@@ -130,6 +146,7 @@ namespace CYDAREL.North.Tests
             Assert.Empty(ComHelper.GetEntityFromDataTable<Row>(null));
 
             Assert.Matches("^[0-9a-f]{16}$", GlobalHelper.GetOnlyId());
+            Assert.Equal(100000, Enumerable.Range(0, 100000).AsParallel().Select(_ => GlobalHelper.GetOnlyId()).Distinct().Count());
             Assert.Equal(10_000_000L, GlobalHelper.ToTimestamp(new DateTime(1970, 1, 1, 0, 0, 1)));
             Assert.Equal(("OFFLINE", "OFFLINE", "ONLINE"), (GlobalHelper.GetState(EquipState.UNCOMMUNICATED), GlobalHelper.GetState(EquipState.EXCEPTION), GlobalHelper.GetState(EquipState.COMMUNICATED)));
 

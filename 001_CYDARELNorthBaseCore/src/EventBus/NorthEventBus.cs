@@ -16,9 +16,10 @@ namespace CYDAREL.North.BaseCore.EventBus
         });
 
         /// <summary>
-        /// SupportsRecursion lets a thread that already holds this lock enter it again.
+        /// SupportsRecursion lets a thread that already holds this lock enter it again. Static like
+        /// the handler list it guards, so every instance for the same TEvent takes the same lock.
         /// </summary>
-        private readonly ReaderWriterLockSlim _readWriteLock = new(LockRecursionPolicy.SupportsRecursion);
+        private static readonly ReaderWriterLockSlim _readWriteLock = new(LockRecursionPolicy.SupportsRecursion);
 
         public NorthEventBus()
         {
@@ -32,8 +33,9 @@ namespace CYDAREL.North.BaseCore.EventBus
         {
             _readWriteLock.EnterReadLock();
             // Publishes from a snapshot, so handlers added or removed meanwhile do not affect this
-            // call.
+            // call. The lock is left before the await, which may resume on another thread.
             Action<TEvent>[] allEvent = _Events.Value.Actions.ToArray();
+            _readWriteLock.ExitReadLock();
             try
             {
                 // Task.WhenAny finishes when the first handler completes. The others keep running

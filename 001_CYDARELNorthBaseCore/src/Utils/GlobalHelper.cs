@@ -14,10 +14,19 @@ public static class GlobalHelper
 
     private const string NorthDllConatins = "CYDAREL.North";
 
+    private static long lastOnlyId;
+
     public static string GetOnlyId()
     {
-        // Ticks since 1970 as 16 hex digits; two calls within one clock tick return the same id.
-        return ToTimestamp(DateTime.Now).ToString("x16");
+        // Ticks since 1970 as 16 hex digits; a call within the tick of the last id takes the next
+        // tick, so no two ids are the same.
+        long last, id;
+        do
+        {
+            last = Interlocked.Read(ref lastOnlyId);
+            id = Math.Max(ToTimestamp(DateTime.Now), last + 1);
+        } while (Interlocked.CompareExchange(ref lastOnlyId, id, last) != last);
+        return id.ToString("x16");
     }
 
     /// <summary>

@@ -53,11 +53,12 @@ namespace CYDAREL.North.BaseCore.Utils
         public ILogger CreateInfoLogger(string AppName)
         {
             // All three sub-loggers write to the same file, so shared: true is needed for them to
-            // open it together; each filter passes exactly one level so no event is written twice.
+            // open it together; no two filters pass the same level, so no event is written twice,
+            // and the Error one passes Fatal too.
             var logger = new LoggerConfiguration()
                 .WriteTo.Console(restrictedToMinimumLevel: Serilog.Events.LogEventLevel.Information)
                 .MinimumLevel.Information()
-                .WriteTo.Logger(log => log.Filter.ByIncludingOnly(evt => evt.Level == Serilog.Events.LogEventLevel.Error)
+                .WriteTo.Logger(log => log.Filter.ByIncludingOnly(evt => evt.Level >= Serilog.Events.LogEventLevel.Error)
                     .WriteTo.File(LogPath, outputTemplate: outPutTempLate, fileSizeLimitBytes: fileSizeLimitBytes,
                         shared: true, rollOnFileSizeLimit: true,
                         retainedFileCountLimit: 1,
@@ -92,7 +93,7 @@ namespace CYDAREL.North.BaseCore.Utils
                         shared: true, rollOnFileSizeLimit: true,
                         retainedFileCountLimit: 1,
                         encoding: null), Serilog.Events.LogEventLevel.Warning)
-                .WriteTo.Logger(log => log.Filter.ByIncludingOnly(evt => evt.Level == Serilog.Events.LogEventLevel.Error)
+                .WriteTo.Logger(log => log.Filter.ByIncludingOnly(evt => evt.Level >= Serilog.Events.LogEventLevel.Error)
                     .WriteTo.File(LogPath, outputTemplate: outPutTempLate, fileSizeLimitBytes: fileSizeLimitBytes,
                         shared: true, rollOnFileSizeLimit: true,
                         retainedFileCountLimit: 1,
