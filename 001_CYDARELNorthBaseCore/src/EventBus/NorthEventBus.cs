@@ -32,33 +32,33 @@ namespace CYDAREL.North.BaseCore.EventBus
         public async Task PublishAsync(TEvent data)
         {
             _readWriteLock.EnterReadLock();
-            // Publishes from a snapshot, so handlers added or removed meanwhile do not affect this
-            // call. The lock is left before the await, which may resume on another thread.
-            Action<TEvent>[] allEvent = _Events.Value.Actions.ToArray();
-            _readWriteLock.ExitReadLock();
+            Action<TEvent>[] allEvent;
             try
             {
-                // Task.WhenAny finishes when the first handler completes. The others keep running
-                // on the thread pool after this returns. With no handlers, nothing starts.
-                if (allEvent.Count() > 0)
-                    await Task.WhenAny(allEvent.Select(action => Task.Factory.StartNew(() =>
-                    {
-                        // Handler exceptions are discarded, so one failing handler neither faults
-                        // the others nor reaches the publisher.
-                        try
-                        {
-                            action(data);
-
-                        }
-                        catch
-                        {
-                        }
-                    })));
+                // Publishes from a snapshot, so handlers added or removed meanwhile do not affect
+                // this call. The lock is left before the await, which may resume on another thread.
+                allEvent = _Events.Value.Actions.ToArray();
             }
             finally
             {
                 if (_readWriteLock.IsReadLockHeld) _readWriteLock.ExitReadLock();
             }
+            // Task.WhenAny finishes when the first handler completes. The others keep running
+            // on the thread pool after this returns. With no handlers, nothing starts.
+            if (allEvent.Count() > 0)
+                await Task.WhenAny(allEvent.Select(action => Task.Factory.StartNew(() =>
+                {
+                    // Handler exceptions are discarded, so one failing handler neither faults
+                    // the others nor reaches the publisher.
+                    try
+                    {
+                        action(data);
+
+                    }
+                    catch
+                    {
+                    }
+                })));
         }
 
         /// <summary>
